@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace DraveVel;
+
+public partial class App : Application
+{
+}
