@@ -27,7 +27,7 @@ public partial class MainWindow : Window
             }
 
             _viewModel.HideSettingsPage();
-            await _viewModel.SettingsClosedAsync(reload: true);
+            await _viewModel.SettingsClosedAsync(saved: true);
         };
         // Dismissing still keeps an admin unlock, but skips the reload.
         SettingsPane.Dismissed += (_, _) =>
