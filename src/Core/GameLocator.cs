@@ -84,7 +84,7 @@ public static class GameLocator
         }
         else
         {
-            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify);
             if (System.OperatingSystem.IsMacOS())
                 candidates.Add(System.IO.Path.Combine(home, "Library", "Application Support", "Steam"));
             else

@@ -15,7 +15,7 @@ public static class LauncherPaths
 
     /// <summary>The data folder: ApplicationData/DraveVel ($XDG_CONFIG_HOME or ~/.config on Linux).</summary>
     public static string DataDirectory =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DraveVel");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "DraveVel");
 
     public static string DataFile(string name) => Path.Combine(DataDirectory, name);
 }
