@@ -7,7 +7,7 @@ namespace DraveVel.Tests;
 public class FoundationTests
 {
     [Fact]
-    public async System.Threading.Tasks.Task LanguageChoiceIsSavedAndComesBackOnTheNextStart()
+    public System.Threading.Tasks.Task LanguageChoiceIsSavedAndComesBackOnTheNextStart() => UiThread.Run(async () =>
     {
         using var box = new Sandbox(steam: false);
         var vm = await Sandbox.Started();
@@ -21,7 +21,7 @@ public class FoundationTests
         await Sandbox.Started();
         Assert.Equal("de", UiText.S.Language);
         Assert.Equal("Wähle deinen Steam-Ordner", UiText.S.Get("selectSteam"));
-    }
+    });
 
     [Fact]
     public void BrokenSettingsFileLoadsTheDefaults()

@@ -9,7 +9,7 @@ namespace DraveVel.Tests;
 public class LocatorTests
 {
     [Fact]
-    public async Task SetupSavesTheChosenSteamFolderAndLeavesTheGuide()
+    public Task SetupSavesTheChosenSteamFolderAndLeavesTheGuide() => UiThread.Run(async () =>
     {
         using var box = new Sandbox();
         var vm = await Sandbox.Started();
@@ -22,10 +22,10 @@ public class LocatorTests
         Assert.Equal(box.Steam, saved.SteamPath);
         Assert.Equal(box.Game, saved.GamePath);
         Assert.Equal("v1.2.12", vm.GameVersionText);
-    }
+    });
 
     [Fact]
-    public async Task SetupWithAMissingFolderStaysWithTheTranslatedError()
+    public Task SetupWithAMissingFolderStaysWithTheTranslatedError() => UiThread.Run(async () =>
     {
         using var box = new Sandbox();
         var vm = await Sandbox.Started();
@@ -38,7 +38,7 @@ public class LocatorTests
         Assert.Equal(UiText.S.Get("errFolderMissing"), vm.SetupError);
         Assert.NotEqual(GameLocator.FolderMissing, vm.SetupError);
         Assert.Null(LauncherSettingsStore.Load().GamePath);
-    }
+    });
 
     [Fact]
     public void LocateFindsTheGameInAnyLibraryAndNamesWhatIsWrong()
@@ -92,7 +92,7 @@ public class LocatorTests
     }
 
     [Fact]
-    public async Task ModsStripListsTheModpackAsRequiredAndRemembersTicks()
+    public Task ModsStripListsTheModpackAsRequiredAndRemembersTicks() => UiThread.Run(async () =>
     {
         using var box = new Sandbox(packVersion: "v1.4.0");
         box.SaveGameSettings();
@@ -110,5 +110,5 @@ public class LocatorTests
         Assert.True(mod.Selected && mod.Favourite);
         Assert.Equal("Better Banners", mod.Label);
         Assert.Single(next.Modules);
-    }
+    });
 }

@@ -165,3 +165,34 @@ public sealed class WebHost : IDisposable
 
     public void Dispose() => _listener.Close();
 }
+
+/// <summary>
+/// Runs a test body on one thread whose SynchronizationContext runs posted work in order, as WPF's
+/// dispatcher does for the window, so the view model's awaits and Progress reports keep their order.
+/// </summary>
+public sealed class UiThread : SynchronizationContext
+{
+    private readonly BlockingCollection<(SendOrPostCallback Callback, object? State)> _queue = new();
+
+    public override void Post(SendOrPostCallback d, object? state)
+    {
+        if (!_queue.IsAddingCompleted) _queue.Add((d, state));
+    }
+
+    public static Task Run(Func<Task> body)
+    {
+        var done = new TaskCompletionSource();
+        var thread = new Thread(() =>
+        {
+            var context = new UiThread();
+            SetSynchronizationContext(context);
+            var task = body();
+            task.ContinueWith(_ => context.Post(_ => context._queue.CompleteAdding(), null), TaskScheduler.Default);
+            foreach (var (callback, state) in context._queue.GetConsumingEnumerable()) callback(state);
+            if (task.Exception != null) done.SetException(task.Exception.InnerExceptions);
+            else done.SetResult();
+        });
+        thread.Start();
+        return done.Task;
+    }
+}
