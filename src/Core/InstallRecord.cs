@@ -14,7 +14,7 @@ public sealed class InstallRecord
     public List<RecordedFile> Files { get; set; } = new();
 }
 
-/// <summary>One installed file, its path relative to the install root.</summary>
+/// <summary>A file of the pack with its size and SHA-256: in a manifest its path is "/"-separated, in an install record relative to the install root.</summary>
 public sealed class RecordedFile
 {
     public string Path { get; set; } = "";

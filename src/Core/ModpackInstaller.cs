@@ -57,7 +57,7 @@ public sealed class ModpackInstaller
         long totalBytes = files.Sum(entry => entry.File.Size);
 
         // Scanning: 0 to 0.1 of the bar.
-        var missing = new List<(ManifestFile File, string Local)>();
+        var missing = new List<(RecordedFile File, string Local)>();
         for (int i = 0; i < files.Count; i++)
         {
             cancellationToken.ThrowIfCancellationRequested();
@@ -103,7 +103,7 @@ public sealed class ModpackInstaller
     }
 
     /// <summary>Downloading: 0.1 to 0.9 of the bar, at most <paramref name="concurrency"/> files at once.</summary>
-    private async Task DownloadAsync(List<(ManifestFile File, string Local)> files, Uri manifestUri, string staging, int concurrency,
+    private async Task DownloadAsync(List<(RecordedFile File, string Local)> files, Uri manifestUri, string staging, int concurrency,
         IProgress<InstallProgress>? progress, CancellationToken cancellationToken)
     {
         long total = files.Sum(entry => entry.File.Size);
@@ -124,7 +124,7 @@ public sealed class ModpackInstaller
             BytesPerSecond = Interlocked.Read(ref done) / Math.Max(0.001, clock.Elapsed.TotalSeconds)
         });
 
-        async Task FetchAsync(ManifestFile file, string local)
+        async Task FetchAsync(RecordedFile file, string local)
         {
             await slots.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
@@ -163,7 +163,7 @@ public sealed class ModpackInstaller
         await Task.WhenAll(files.Select(entry => FetchAsync(entry.File, entry.Local))).ConfigureAwait(false);
     }
 
-    private static async Task<bool> MatchesAsync(string path, ManifestFile file, CancellationToken cancellationToken)
+    private static async Task<bool> MatchesAsync(string path, RecordedFile file, CancellationToken cancellationToken)
     {
         var info = new FileInfo(path);
         if (!info.Exists || info.Length != file.Size) return false;

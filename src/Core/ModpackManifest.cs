@@ -8,20 +8,13 @@ using System.Threading.Tasks;
 
 namespace DraveVel.Core;
 
-/// <summary>The live modpack: its version and every file with its size and SHA-256.</summary>
+/// <summary>The live modpack: its version and every file (path relative to the module, "/"-separated) with its size and SHA-256.</summary>
 public sealed class ModpackManifest
 {
     public string Version { get; set; } = "";
     public DateTimeOffset? PublishedAt { get; set; }
     public string Notes { get; set; } = "";
-    public List<ManifestFile> Files { get; set; } = new();
-}
-
-public sealed class ManifestFile
-{
-    public string Path { get; set; } = "";
-    public long Size { get; set; }
-    public string Sha256 { get; set; } = "";
+    public List<RecordedFile> Files { get; set; } = new();
 }
 
 /// <summary>A manifest that can't be used; its message is shown as it is.</summary>
@@ -60,7 +53,7 @@ public sealed class ManifestClient
         if (manifest == null || string.IsNullOrWhiteSpace(manifest.Version))
             throw new ManifestException("The modpack manifest has no version.");
         manifest.Notes ??= "";
-        manifest.Files ??= new List<ManifestFile>();
+        manifest.Files ??= new List<RecordedFile>();
         foreach (var file in manifest.Files)
         {
             if (file == null || string.IsNullOrWhiteSpace(file.Path)) throw new ManifestException("The modpack manifest lists a file with no path.");

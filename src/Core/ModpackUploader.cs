@@ -64,12 +64,12 @@ public static class ModpackUploader
         var module = GameLocator.ReadModule(moduleRoot);
         if (module == null || string.IsNullOrWhiteSpace(module.Version))
             throw new ManifestException("The modpack folder has no SubModule.xml with a version.");
-        var files = new List<ManifestFile>();
+        var files = new List<RecordedFile>();
         foreach (var path in Directory.GetFiles(moduleRoot, "*", SearchOption.AllDirectories).OrderBy(path => path, StringComparer.Ordinal))
         {
             await using var stream = File.OpenRead(path);
             byte[] hash = await SHA256.HashDataAsync(stream, cancellationToken).ConfigureAwait(false);
-            files.Add(new ManifestFile
+            files.Add(new RecordedFile
             {
                 Path = Path.GetRelativePath(moduleRoot, path).Replace(Path.DirectorySeparatorChar, '/'),
                 Size = stream.Length,

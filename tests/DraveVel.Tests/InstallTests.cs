@@ -95,4 +95,18 @@ public class InstallTests
         Assert.Equal(("Ready to play", "PLAY"), (vm.Headline, vm.PrimaryLabel));
         Assert.Equal("The feed didn't answer. This PC is still on v1.4.0.", vm.Detail);
     });
+
+    [Theory]
+    [InlineData("{not json", "not valid JSON")]
+    [InlineData("{\"files\":[]}", "has no version")]
+    [InlineData("{\"version\":\"v1\",\"files\":[{\"size\":1,\"sha256\":\"%\"}]}", "no path")]
+    [InlineData("{\"version\":\"v1\",\"files\":[{\"path\":\"a\",\"size\":-1,\"sha256\":\"%\"}]}", "negative size")]
+    [InlineData("{\"version\":\"v1\",\"files\":[{\"path\":\"a\",\"size\":1,\"sha256\":\"abc\"}]}", "SHA-256")]
+    [InlineData("{\"version\":\"v1\",\"files\":[{\"path\":\"a\",\"size\":1,\"sha256\":\"%\"}]}", null)]
+    public void ManifestsThatCannotBeUsedAreRefused(string json, string? refusal)
+    {
+        json = json.Replace("%", new string('a', 63) + "F");
+        if (refusal == null) Assert.Equal("v1", ManifestClient.Parse(json).Version);
+        else Assert.Contains(refusal, Assert.Throws<ManifestException>(() => ManifestClient.Parse(json)).Message);
+    }
 }

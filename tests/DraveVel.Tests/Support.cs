@@ -128,7 +128,7 @@ public sealed class WebHost : IDisposable
             byte[] bytes = Encoding.UTF8.GetBytes(path == "SubModule.xml"
                 ? "<Module><Id value=\"CI_EVENT\"/><Name value=\"CI Modpack\"/><Version value=\"" + version + "\"/></Module>"
                 : path + " of " + version);
-            manifest.Files.Add(new ManifestFile { Path = path, Size = bytes.Length, Sha256 = Convert.ToHexString(SHA256.HashData(bytes)) });
+            manifest.Files.Add(new RecordedFile { Path = path, Size = bytes.Length, Sha256 = Convert.ToHexString(SHA256.HashData(bytes)) });
             Files["pack/" + path] = path == corrupt ? bytes.Reverse().ToArray() : bytes;
         }
         Files["pack/manifest.json"] = JsonSerializer.SerializeToUtf8Bytes(manifest, new JsonSerializerOptions(JsonSerializerDefaults.Web));
