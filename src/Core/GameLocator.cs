@@ -221,7 +221,7 @@ public static class GameLocator
     }
 
     /// <summary>A Steam root's libraries: the root itself plus each "path" in libraryfolders.vdf.</summary>
-    internal static IReadOnlyList<string> Libraries(string steamRoot)
+    private static IReadOnlyList<string> Libraries(string steamRoot)
     {
         var libraries = new List<string> { steamRoot };
         string vdf = System.IO.Path.Combine(steamRoot, "steamapps", "libraryfolders.vdf");
