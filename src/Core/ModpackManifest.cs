@@ -73,9 +73,15 @@ public static class FeedAddress
 
     public static string? Resolve()
     {
-        string? configured = Environment.GetEnvironmentVariable("DRAVEVEL_FEED");
-        string address = string.IsNullOrWhiteSpace(configured) ? BuiltIn : configured.Trim();
+        string address = Resolve("DRAVEVEL_FEED", BuiltIn);
         return string.IsNullOrWhiteSpace(address) ? null : address;
+    }
+
+    /// <summary>An address from its environment variable when that is set, else the built-in one.</summary>
+    internal static string Resolve(string variable, string builtIn)
+    {
+        string? configured = Environment.GetEnvironmentVariable(variable);
+        return string.IsNullOrWhiteSpace(configured) ? builtIn : configured.Trim();
     }
 }
 

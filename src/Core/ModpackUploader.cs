@@ -81,10 +81,9 @@ public static class ModpackUploader
 
     private static AmazonS3Client Client(R2Credentials keys, string variable, string fallback)
     {
-        string? configured = Environment.GetEnvironmentVariable(variable);
         return new AmazonS3Client(new BasicAWSCredentials(keys.AccessKeyId, keys.SecretAccessKey), new AmazonS3Config
         {
-            ServiceURL = string.IsNullOrWhiteSpace(configured) ? fallback : configured.Trim(),
+            ServiceURL = FeedAddress.Resolve(variable, fallback),
             ForcePathStyle = true,
             AuthenticationRegion = "auto",
             RequestChecksumCalculation = RequestChecksumCalculation.WHEN_REQUIRED,

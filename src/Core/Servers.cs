@@ -61,8 +61,7 @@ public static class CiLiveServers
 
     public static async Task<IReadOnlyList<ServerEntry>> FetchAsync(HttpClient http, CancellationToken cancellationToken)
     {
-        string? configured = Environment.GetEnvironmentVariable("DRAVEVEL_SERVERS");
-        string address = string.IsNullOrWhiteSpace(configured) ? DefaultAddress : configured.Trim();
+        string address = FeedAddress.Resolve("DRAVEVEL_SERVERS", DefaultAddress);
         using var limit = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         limit.CancelAfter(TimeLimit);
         List<Row?>? rows;
