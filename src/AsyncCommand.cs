@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using DraveVel.Core;
 
 namespace DraveVel;
 
@@ -33,7 +34,7 @@ public sealed class AsyncCommand : ICommand
     public bool CanExecute(object? parameter) => true;
 
     /// <summary>
-    /// Exceptions from the delegate are swallowed here rather than reaching the dispatcher.
+    /// Exceptions from the delegate are logged here rather than reaching the dispatcher.
     /// </summary>
     public async void Execute(object? parameter)
     {
@@ -41,8 +42,9 @@ public sealed class AsyncCommand : ICommand
         {
             await _execute(parameter);
         }
-        catch
+        catch (Exception e)
         {
+            Log.Error("command failed", e);
         }
     }
 }

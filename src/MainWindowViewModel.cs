@@ -486,7 +486,7 @@ namespace DraveVel
                     .Where(mod => mod.Selected && !mod.Required)
                     .Select(mod => mod.Id);
                 var arguments = LaunchSelection.Build(enabled);
-                var process = GameLauncher.Launch(Settings.GamePath, new LaunchSpec { Arguments = arguments }, join);
+                using var process = GameLauncher.Launch(Settings.GamePath, new LaunchSpec { Arguments = arguments }, join);
                 // Set before the wait so that, while the game is starting, an AlreadyRunning
                 // decision is described as starting rather than as a game left open; CheckAsync
                 // resets it.
@@ -591,8 +591,9 @@ namespace DraveVel
             Error = "";
             HasError = false;
             ApplyChrome();
+            bool cancelled = false;
             try { await work(_operation.Token).ConfigureAwait(true); }
-            catch (OperationCanceledException) { Detail = T("cancelled"); ShowProgress = false; }
+            catch (OperationCanceledException) { cancelled = true; ShowProgress = false; }
             catch (Exception e)
             {
                 Error = Friendly(e);
@@ -608,6 +609,8 @@ namespace DraveVel
                 // ApplyDecision only rewrites headline, status and primary action when not busy.
                 Interlocked.Exchange(ref _running, 0);
                 ApplyGate();
+                // Set after ApplyGate, which rewrites the detail once idle, so a cancel stays shown.
+                if (cancelled) Detail = T("cancelled");
             }
         }
 
