@@ -345,9 +345,9 @@ namespace DraveVel
             // until the row is corrected.
             foreach (KeyValuePair<string, string[]> row in Map)
             {
-                // Five must equal the number of entries in Codes and Cultures. Otherwise
+                // The row must have one entry per code in Codes (and so in Cultures). Otherwise
                 // row[_index] could read the wrong language or go out of range.
-                if (row.Value.Length != 5)
+                if (row.Value.Length != Codes.Length)
                     throw new InvalidOperationException(row.Key);
             }
         }
