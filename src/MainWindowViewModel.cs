@@ -681,8 +681,7 @@ namespace DraveVel
 
         private void ApplyGate()
         {
-            var decision = CurrentDecision();
-            ApplyDecision(decision);
+            ApplyDecision(CurrentDecision());
         }
 
         private void ApplyDecision(GateDecision decision)
@@ -959,7 +958,7 @@ namespace DraveVel
         {
             // On a fetch failure an empty remote list is still merged, so servers added by the
             // player stay listed.
-            var remote = Array.Empty<ServerEntry>() as IReadOnlyList<ServerEntry>;
+            IReadOnlyList<ServerEntry> remote = Array.Empty<ServerEntry>();
             _serverFail = null;
             try
             {
